@@ -1,5 +1,4 @@
-// Does the host's part: what the mod loader and the game would do around the plugin, on the
-// stand-ins in stubs/; then one frame for each command read from standard input.
+// The host: starts the plugin as the mod loader and game would, then runs a frame per input line.
 using System;
 using System.Globalization;
 using System.Linq;

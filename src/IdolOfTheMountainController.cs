@@ -5,6 +5,7 @@ using RoR2;
 using UnityEngine;
 using MonoMod.RuntimeDetour;
 using System.Reflection;
+using UnityEngine.Networking;
 
 namespace ValneVo
 {
@@ -19,7 +20,7 @@ namespace ValneVo
         private static GameObject _iconPrefab;
         /// <summary>
         /// Keyed by body so each holder gets at most one icon; entries are dropped when the body
-        /// leaves the zone.
+        /// leaves the zone or dies.
         /// </summary>
         private static Dictionary<CharacterBody, GameObject> _activeIcons = new Dictionary<CharacterBody, GameObject>();
 
@@ -81,11 +82,11 @@ namespace ValneVo
             // The original update runs first so the zone check sees this frame's state.
             orig(self);
 
-            // Dead or inventory-less bodies are skipped, which also leaves any buff or icon they
-            // had untouched.
-            if (!self || !self.inventory || !self.healthComponent || !self.healthComponent.alive) return;
+            // Dead or inventory-less bodies are skipped; a dead one only loses its icon.
+            if (!self || !self.inventory || !self.healthComponent || !self.healthComponent.alive) { RemoveHeadIcon(self); return; }
             int itemCount = self.inventory.GetItemCount(_idolItem);
-            if (itemCount <= 0) return;
+            // Without idols, a leftover buff or icon still goes below.
+            if (itemCount <= 0 && !self.HasBuff(_idolBuff) && !_activeIcons.ContainsKey(self)) return;
 
             // Check if inside teleporter
             Vector3 position = self.coreTransform ? self.coreTransform.position : self.gameObject.transform.position;
@@ -93,7 +94,7 @@ namespace ValneVo
             bool inside = false;
             // Only a charging teleporter counts; before and after charging everyone is treated as
             // outside.
-            if (tele && tele.isCharging)
+            if (itemCount > 0 && tele && tele.isCharging)
             {
                 var holdout = tele.GetComponent<HoldoutZoneController>() ?? tele.GetComponentInChildren<HoldoutZoneController>();
                 if (holdout)
@@ -106,7 +107,7 @@ namespace ValneVo
 
             if (inside)
             {
-                if (!self.HasBuff(_idolBuff))
+                if (NetworkServer.active && !self.HasBuff(_idolBuff))
                 {
                     self.AddBuff(_idolBuff);
                 }
@@ -119,7 +120,7 @@ namespace ValneVo
             }
             else
             {
-                if (self.HasBuff(_idolBuff))
+                if (NetworkServer.active && self.HasBuff(_idolBuff))
                 {
                     self.RemoveBuff(_idolBuff);
                 }

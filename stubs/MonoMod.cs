@@ -18,10 +18,7 @@ namespace MonoMod.RuntimeDetour
             list.Add(to);
         }
 
-        /// <summary>
-        /// Runs the hooks recorded for from on self, newest outermost, each one's orig calling the
-        /// next and the last calling the method's own body.
-        /// </summary>
+        /// <summary>Runs from's hooks on self, newest outermost; the last one's orig is the method's own body.</summary>
         public static void Call<T>(MethodBase from, Action<T> orig, T self)
         {
             var next = orig;

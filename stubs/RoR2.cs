@@ -172,10 +172,7 @@ namespace RoR2.ContentManagement
 
         public static readonly List<ContentPack> allLoadedContentPacks = new List<ContentPack>();
 
-        /// <summary>
-        /// The game's content loading: collects the providers, loads, generates each pack, builds the
-        /// item catalog from the game's items and then the packs' items, and finalizes.
-        /// </summary>
+        /// <summary>The game's content loading; the item catalog holds the game's items, then the packs'.</summary>
         public static void LoadContentPacks(params ItemDef[] gameItems)
         {
             var providers = new List<IContentPackProvider>();

@@ -174,7 +174,7 @@ namespace UnityEngine.Networking
 {
     public static class NetworkServer
     {
-        /// <summary>True on the server (the host of a single-player game); set by the host.</summary>
+        /// <summary>True on the server; set by the host.</summary>
         public static bool active;
     }
 }

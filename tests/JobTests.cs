@@ -3,12 +3,13 @@ using System.Linq;
 using RoR2;
 using RoR2.ContentManagement;
 using UnityEngine;
+using UnityEngine.Networking;
 using Example;
 using Xunit;
 
 namespace ValneVo.Tests
 {
-    /// <summary>Starts the plugin and loads the content once per run, as the game does once per start.</summary>
+    /// <summary>Starts once per run, as the game does.</summary>
     public class StartFixture
     {
         public StartFixture() => Program.Start();
@@ -69,7 +70,8 @@ namespace ValneVo.Tests
             var buff = ContentManager.allLoadedContentPacks.SelectMany(pack => pack.buffDefs).Single();
             body.inventory.GiveItem(Item("IdolOfTheMountain"), 2);
 
-            foreach (var leave in new Action[] { () => body.transform.position = new Vector3(20f, 0f, 0f), () => teleporter.isCharging = false })
+            foreach (var leave in new Action[] { () => body.transform.position = new Vector3(20f, 0f, 0f), () => teleporter.isCharging = false,
+                () => body.inventory.RemoveItem(Item("IdolOfTheMountain"), 2) })
             {
                 body.transform.position = new Vector3(3f, 0f, 4f);
                 teleporter.isCharging = true;
@@ -86,6 +88,16 @@ namespace ValneVo.Tests
                 Assert.Equal(0, body.coreTransform.childCount);
                 Assert.Equal(baseStats, Stats(body));
             }
+
+            // In the zone a client adds no buff; a body that dies loses its icon.
+            body.inventory.GiveItem(Item("IdolOfTheMountain"));
+            NetworkServer.active = false;
+            body.FixedUpdate();
+            NetworkServer.active = true;
+            Assert.False(body.HasBuff(buff));
+            body.healthComponent.alive = false;
+            body.FixedUpdate();
+            Assert.Equal(0, body.coreTransform.childCount);
         }
     }
 }
