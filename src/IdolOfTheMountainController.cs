@@ -99,9 +99,9 @@ namespace ValneVo
                 var holdout = tele.GetComponent<HoldoutZoneController>() ?? tele.GetComponentInChildren<HoldoutZoneController>();
                 if (holdout)
                 {
-                    float rRadius = holdout.currentRadius;
+                    float radius = holdout.currentRadius;
                     // Squared distances avoid a square root; a radius of 10 compares against 100.
-                    inside = (position - tele.transform.position).sqrMagnitude <= rRadius * rRadius;
+                    inside = (position - tele.transform.position).sqrMagnitude <= radius * radius;
                 }
             }
 
