@@ -13,7 +13,7 @@ namespace ValneVo
 {
     public class ValneVoContent : IContentPackProvider
     {
-        public string identifier => "com.ObsaNor.ValneVo";
+        public string identifier => ValneVoMain.GUID;
         internal static ContentPack ValneVoContentPack { get; } = new ContentPack();
         
         private static ItemDef _myItem;
